@@ -3,8 +3,6 @@ using System.Runtime.InteropServices;
 using Clearcore2.Data.AnalystDataProvider;
 using Clearcore2.Data;
 using Clearcore2.Data.DataAccess.SampleData;
-using Clearcore2.Data.DataAccess.SampleData.AnalystWiffDataAccess;
-using Clearcore2.Data.DataAccess.SampleData.MassEnhancement;
 using WiffReaderToCom;
 
 
