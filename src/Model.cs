@@ -493,10 +493,11 @@ namespace WiffReaderToCom
             // after the null check.
             if (experimentIndex != _experimentIndex)
             {
+                _experimentIndex = -1;
                 _experiment = _msSample.GetMSExperiment(experimentIndex);
             }
-            // A failed load for a new index leaves _experiment null, and the index is still
-            // updated only on success.
+            // A failed load for a new index leaves _experiment null and the index cleared, so no
+            // index names the null experiment; the index is set only on success.
             if (_experiment == null)
                 return;
 
@@ -647,7 +648,9 @@ namespace WiffReaderToCom
                 return true;
 
             // This needs a selected sample, because _msSample is null before the first
-            // SelectSample call.
+            // SelectSample call. The index is cleared first, so a failed load leaves no index
+            // naming the null experiment.
+            _experimentIndex = -1;
             _experiment = _msSample.GetMSExperiment(experimentIndex);
 
             //no data
