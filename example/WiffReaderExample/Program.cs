@@ -35,17 +35,20 @@ namespace WiffReaderExample
             var path = reader.WiffName();
             Console.WriteLine("File: " + path);
             Console.WriteLine("Instrument: " + reader.InstrumentName(path));
-            for (var sample = 0; sample < reader.NumSamplesInWiffFile(path); sample++)
+            var sampleCount = reader.NumSamplesInWiffFile(path);
+            for (var sample = 0; sample < sampleCount; sample++)
             {
                 Console.WriteLine("Sample " + sample + ": " + reader.SampleName(sample));
                 reader.SelectWiffSample(sample);
-                for (var experiment = 0; experiment < reader.NumberOfExperimentsInSample(sample); experiment++)
+                var experimentCount = reader.NumberOfExperimentsInSample(sample);
+                for (var experiment = 0; experiment < experimentCount; experiment++)
                 {
                     double[] time, intensity;
                     reader.GetTIC(sample, experiment, out time, out intensity);
                     Console.WriteLine("  Experiment " + experiment + ": " + reader.ExperimentType(sample, experiment) + ", " + reader.NumCyclesInExperiment(sample, experiment) + " cycles, " + time.Length + " TIC points");
                 }
-                for (var channel = 0; channel < reader.NumADCChannels(sample); channel++)
+                var channelCount = reader.NumADCChannels(sample);
+                for (var channel = 0; channel < channelCount; channel++)
                     Console.WriteLine("  ADC channel: " + reader.ADCChannelName(sample, channel));
                 Console.WriteLine("  DAD spectra: " + reader.NumberOfDADSpectra(sample));
             }

@@ -32,13 +32,12 @@ namespace Clearcore2.Data.DataAccess.SampleData
                         _samples.Add(new Sample(fields[1], fields[2]));
                         break;
                     case "experiment":
-                        experiment = new MSExperiment(new MSExperimentInfo(fields));
+                        experiment = new MSExperiment(fields);
                         sample.MassSpectrometerSample.Experiments.Add(experiment);
                         break;
                     case "scan":
                         var info = new MassSpectrumInfo(int.Parse(fields[2], CultureInfo.InvariantCulture), bool.Parse(fields[3]));
                         experiment.Scans.Add(Number(fields[1]), new MassSpectrum(Points(fields[4]), info));
-                        experiment.Details.NumberOfScans = experiment.Scans.Count;
                         break;
                     case "precursor":
                         sample.MassSpectrometerSample.Precursors.Add(new IDAPrecursorIonInfo(fields));

@@ -97,9 +97,9 @@ namespace Clearcore2.Data.DataAccess.SampleData
     {
         internal readonly ScanSeries Scans = new ScanSeries();
 
-        internal MSExperiment(MSExperimentInfo details)
+        internal MSExperiment(string[] fields)
         {
-            Details = details;
+            Details = new MSExperimentInfo(fields, Scans);
         }
 
         public MSExperimentInfo Details { get; }
@@ -158,8 +158,11 @@ namespace Clearcore2.Data.DataAccess.SampleData
             Dependent
         }
 
-        internal MSExperimentInfo(string[] fields)
+        private readonly ScanSeries _scans;
+
+        internal MSExperimentInfo(string[] fields, ScanSeries scans)
         {
+            _scans = scans;
             ExperimentType = (ExperimentType)Enum.Parse(typeof(ExperimentType), fields[1]);
             Polarity = (PolarityEnum)Enum.Parse(typeof(PolarityEnum), fields[2]);
             StartMass = Batch.Number(fields[3]);
@@ -186,7 +189,11 @@ namespace Clearcore2.Data.DataAccess.SampleData
         public double StartMass { get; }
         public double EndMass { get; }
         public IDAExperimentType IDAType { get; }
-        public int NumberOfScans { get; internal set; }
+
+        public int NumberOfScans
+        {
+            get { return _scans.Count; }
+        }
 
         /// <summary>
         /// Looked up by name, so an absent name throws.
