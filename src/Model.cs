@@ -119,10 +119,9 @@ namespace WiffReaderToCom
             if (_dataProvider.GetNumberOfSamples(wiffFilePath) == 0)
                 return string.Empty;
 
-            // Selecting sample 0 changes the current sample as a side effect and drops any loaded
-            // IDA precursors.
-            SelectSample(0);
-            return _msSample.InstrumentName;
+            // Sample 0 is read without selecting it, so the current sample and its IDA precursors
+            // stay as they are.
+            return _wiffFile.GetSample(0).MassSpectrometerSample.InstrumentName;
         }
 
         #region Metadata for .wiff file and its samples

@@ -16,8 +16,8 @@ namespace WiffReaderToCom
     {
         private Model _model;
         /// <summary>
-        /// A wrapper-side copy of the selected sample, which the experiment calls check against. It
-        /// can drift from the model's own index, for example after InstrumentName selects sample 0.
+        /// A wrapper-side copy of the selected sample, which the experiment calls check against. Every
+        /// call that makes the model select a sample records it here.
         /// </summary>
         private int _selectedSample = -1;
 
@@ -83,11 +83,13 @@ namespace WiffReaderToCom
 
         bool IWiffReader2.SampleHasADCData(int sampleIndex)
         {
+            ((IWiffReader2)this).SelectWiffSample(sampleIndex);
             return _model.SampleHasADCData(sampleIndex);
         }
 
         bool IWiffReader2.SampleHasDADData(int sampleIndex)
         {
+            ((IWiffReader2)this).SelectWiffSample(sampleIndex);
             return _model.SampleHasDADData(sampleIndex);
         }
 
@@ -268,19 +270,21 @@ namespace WiffReaderToCom
 
         int IWiffReader2.NumADCChannels(int sampleIndex)
         {
-            // The ADC and DAD calls skip the selected-sample check, because the model reselects
-            // the sample itself. This can move the model's current sample away from
-            // _selectedSample.
+            // The ADC and DAD calls skip the selected-sample check. They select the sample and
+            // record it, so the experiment calls answer only for the sample the model now holds.
+            ((IWiffReader2)this).SelectWiffSample(sampleIndex);
             return _model.NumADCChannels(sampleIndex);
         }
 
         string IWiffReader2.ADCChannelName(int sampleIndex, int channelIndex)
         {
+            ((IWiffReader2)this).SelectWiffSample(sampleIndex);
             return _model.ADCChannelName(sampleIndex, channelIndex);
         }
 
         bool IWiffReader2.GetADCChromatogram(int sampleIndex, int channelIndex, out double[] time, out double[] intensity)
         {
+            ((IWiffReader2)this).SelectWiffSample(sampleIndex);
             return _model.GetADCData(sampleIndex, channelIndex, out time, out intensity);
         }
 
@@ -288,42 +292,50 @@ namespace WiffReaderToCom
 
         bool IWiffReader2.WavelengthTotalChromatogram(int sampleIndex, out double[] time, out double[] intensity)
         {
+            ((IWiffReader2)this).SelectWiffSample(sampleIndex);
             return _model.WavelengthTotalChromatogram(sampleIndex, out time, out intensity);
         }
 
         bool IWiffReader2.WavelengthExtractedChromatogram(int sampleIndex, double startWavelength, double endWavelength, out double[] time, out double[] intensity)
         {
+            ((IWiffReader2)this).SelectWiffSample(sampleIndex);
             return _model.WavelengthExtractedChromatogram(sampleIndex, startWavelength, endWavelength, out time, out intensity);
         }
 
         bool IWiffReader2.WavelengthSingleSpectrum(int sampleIndex, int cycleIndex, out double[] wavelength, out double[] intensity)
         {
+            ((IWiffReader2)this).SelectWiffSample(sampleIndex);
             // A single DAD spectrum is the range call with the same cycle used as both ends.
             return _model.WavelengthSpectrum(sampleIndex, cycleIndex, cycleIndex,out wavelength, out intensity);
         }
 
         bool IWiffReader2.WavelengthAverageSpectrum(int sampleIndex, int fromCycle, int toCycle, out double[] wavelength, out double[] intensity)
         {
+            ((IWiffReader2)this).SelectWiffSample(sampleIndex);
             return _model.WavelengthSpectrum(sampleIndex, fromCycle,toCycle, out wavelength, out intensity);
         }
 
         double IWiffReader2.DADCycleRetentionTime(int sampleIndex, int cycleIndex)
         {
+            ((IWiffReader2)this).SelectWiffSample(sampleIndex);
             return _model.DADCycleRetentionTime(sampleIndex, cycleIndex);
         }
 
         int IWiffReader2.NumberOfDADSpectra(int sampleIndex)
         {
+            ((IWiffReader2)this).SelectWiffSample(sampleIndex);
             return _model.NumberDADSpectra(sampleIndex);
         }
 
         double IWiffReader2.GetStartWavelength(int sampleIndex)
         {
+            ((IWiffReader2)this).SelectWiffSample(sampleIndex);
             return _model.GetStartWavelength(sampleIndex);
         }
 
         double IWiffReader2.GetEndWavelength(int sampleIndex)
         {
+            ((IWiffReader2)this).SelectWiffSample(sampleIndex);
             return _model.GetEndWavelength(sampleIndex);
         }
 

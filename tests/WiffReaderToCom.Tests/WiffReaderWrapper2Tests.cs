@@ -46,7 +46,9 @@ namespace WiffReaderToCom.Tests
             var reader = OpenBatch();
             Assert.Equal(2, reader.NumSamplesInWiffFile(BatchPath));
             Assert.Equal(0, reader.NumSamplesInWiffFile(BatchPath + ".other"));
+            reader.SelectWiffSample(1);
             Assert.Equal("Instrument One", reader.InstrumentName(BatchPath));
+            Assert.Equal(0, reader.NumCyclesInExperiment(1, 0));
             Assert.Equal("", reader.InstrumentName(BatchPath + ".other"));
             Assert.Equal("Sample B", reader.SampleName(1));
             Assert.Equal("", reader.SampleName(2));
@@ -162,6 +164,9 @@ namespace WiffReaderToCom.Tests
         public void ADCChannels()
         {
             var reader = OpenBatch();
+            reader.SelectWiffSample(0);
+            Assert.Equal(0, reader.NumADCChannels(1));
+            Assert.Throws<Exception>(() => reader.NumCyclesInExperiment(0, 0));
             Assert.Equal(2, reader.NumADCChannels(0));
             Assert.Equal("Column temperature", reader.ADCChannelName(0, 1));
             double[] time, intensity;
@@ -175,7 +180,9 @@ namespace WiffReaderToCom.Tests
         public void DADChromatograms()
         {
             var reader = OpenBatch();
+            reader.SelectWiffSample(0);
             Assert.Equal(2, reader.NumberOfDADSpectra(1));
+            Assert.Throws<Exception>(() => reader.NumCyclesInExperiment(0, 0));
             Assert.Equal(200, reader.GetStartWavelength(1));
             Assert.Equal(230, reader.GetEndWavelength(1));
             double[] time, intensity;
