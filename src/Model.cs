@@ -342,13 +342,13 @@ namespace WiffReaderToCom
         /// This represents the midpoint computed with the isolation window width.
         /// </summary>
         /// <param name="experimentIndex">Experiment index from the opened .wiff file.</param>
-        internal double[] getIsolationWindowRange(int experimentIndex)
+        internal double[] GetIsolationWindowRange(int experimentIndex)
         {
             // Every failure gives [0, 0], not an empty array.
             if (!SetExperimentIfNeeded(experimentIndex))
                 return new double[2];
 
-            var isolationWdith = GetIsolationWindowWidth(experimentIndex);
+            var isolationWidth = GetIsolationWindowWidth(experimentIndex);
             var fixedMasses = GetFixedMasses(experimentIndex);
 
             if (fixedMasses.Length > 0)
@@ -357,8 +357,8 @@ namespace WiffReaderToCom
                 var fixedIso = fixedMasses[0];
                 // Example: fixed mass 500 with width 1 gives [499.5, 500.5]. With width -1 the
                 // result is reversed, [500.5, 499.5].
-                double leftMass = fixedIso - (isolationWdith / 2.0);
-                double rightMass = fixedIso + (isolationWdith / 2.0);
+                double leftMass = fixedIso - (isolationWidth / 2.0);
+                double rightMass = fixedIso + (isolationWidth / 2.0);
                 return new[] { leftMass, rightMass };
             }
             return new double[2];

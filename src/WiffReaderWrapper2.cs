@@ -201,7 +201,7 @@ namespace WiffReaderToCom
         {
             if (sampleIndex != _selectedSample)
                 throw new Exception("Select wiff sample before accessing experiment information.");
-            return _model.getIsolationWindowRange(experimentIndex);
+            return _model.GetIsolationWindowRange(experimentIndex);
         }
 
         bool IWiffReader2.GetSingleSpectrum(int sampleIndex, int experimentIndex, int cycleIndex, out double[] massToCharge, out double[] intensity)
