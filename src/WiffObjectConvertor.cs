@@ -36,8 +36,7 @@ namespace WiffReaderToCom
         {
             // Produces keys like "3_120" for experiment 3, scan 120. It must stay in step with the
             // key built in the Model lookups.
-            int experimentNumber = oneInfo.Experiment;
-            return (experimentNumber).ToString() + "_" + (oneInfo.ScanNumber).ToString();
+            return oneInfo.Experiment + "_" + oneInfo.ScanNumber;
         }
 
         /// <summary>
