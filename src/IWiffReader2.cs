@@ -1,9 +1,5 @@
 using System;
 using System.Runtime.InteropServices;
-using Clearcore2.Data.AnalystDataProvider;
-using Clearcore2.Data;
-using Clearcore2.Data.DataAccess.SampleData;
-using WiffReaderToCom;
 
 
 namespace WiffReaderToCom
